@@ -173,7 +173,7 @@ namespace CANoeILNL_AUTOSAR_Eth.config
                 oNode.ParameterGroups["SDSettings"].Parameters.Add(new StringParameter("MulticastIp", false, ""));
                 oNode.ParameterGroups["SDSettings"].Parameters.Add(new StringParameter("MulticastIPv6", false, ""));
                 oNode.ParameterGroups["SDSettings"].Parameters.Add(new IntegerParameter("MulticastPort", false, 0, 30490, 65535));
-                oNode.ParameterGroups["SDSettings"].Parameters.Add(new IntegerParameter("CyclicOfferDelay", false, 1, 1000, 2147483647, "ms"));
+                oNode.ParameterGroups["SDSettings"].Parameters.Add(new IntegerParameter("CyclicOfferDelay", false, 1, 1000, int.MaxValue, "ms"));
                 oNode.ParameterGroups["SDSettings"].Parameters.Add(new IntegerParameter("TTL", false, 1, 300, 16777216, "s"));
 
                 oNode.Parameters.Add(new IntegerParameter("MaxUDPMessageLength", false, 64, 1472, 65519, "bytes"));
